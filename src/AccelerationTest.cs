@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AccelerationTest : MonoBehaviour
+{
+    public Text accelerationText;
+
+    private void Update()
+    {
+        // Only the x axis of device tilt is shown.
+        Vector3 curAcceleration = Input.acceleration;
+        accelerationText.text = curAcceleration.x + string.Empty;
+    }
+}
