@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 //analytics
-public struct   LevelForAnalytics
+public class    LevelForAnalytics
 {
     public int Number;
 
@@ -70,12 +70,8 @@ public class GameData
 
 
 
-    /// <summary>
-    /// Both tutorial flags use the same PlayerPrefs key string, so writing one also sets what the
-    /// other reads on LoadData.
-    /// </summary>
     private static string tOUCH_TUTORIAL_SHOWN      = "27fj*&";
-    private static string tILT_TUTORIAL_SHOWN       = "27fj*&";
+    private static string tILT_TUTORIAL_SHOWN       = "41kq^#";
     private static string uNLOCKED_LEVEL            = "9rui&64";
     private static string sOUNDS                    = "|W@)(";
     private static string cONTROL                   = "*(&^%$R";
@@ -231,15 +227,15 @@ public class GameData
     }
 
     /// <summary>
-    /// This prints "On" when sounds is 0. The in-game toggles treat 1 as on.
+    /// Prints "On" when sounds is 1, as the in-game toggles treat it.
     /// </summary>
     public static void LogData()
     {
         GameTools.Log(string.Format("Sound Is {0}\nMusic Is {1}\nControl IS {2}\nTouch Tutorial Is {3}\nTilt Tutorial Is {4}\nUnlocked Level: {5}",
                                       // Sound is
-                                      sounds == 0 ? "On" : "Off",
+                                      sounds == 1 ? "On" : "Off",
                                       // Music is
-                                      sounds == 0 ? "On" : "Off",
+                                      sounds == 1 ? "On" : "Off",
                                       // Cotrol is
                                       control == 0 ? "Tilt" : "Touch",
                                       // Touch tutorial is
@@ -328,8 +324,7 @@ public class GameTools
     };
 
     /// <summary>
-    /// Each call works on a copy of the struct, so the loaded counts are not stored in the
-    /// dictionary.
+    /// Loads each level's saved counts into its entry.
     /// </summary>
     public static void LoadAnalyticsLevels()
     {
@@ -340,13 +335,15 @@ public class GameTools
     }
 
     /// <summary>
-    /// Both helpers have empty bodies, so calls to them do nothing.
+    /// Hand on to the player's log and the debug lines.
     /// </summary>
     public static void Log(object message)
     {
+        Debug.Log(message);
     }
 
     public static void DrawLine(Vector3 start, Vector3 end, Color color)
     {
+        Debug.DrawLine(start, end, color);
     }
 }

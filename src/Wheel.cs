@@ -15,5 +15,6 @@ public struct Wheel
 public enum WheelType
 {
     Front,
+    Steer = Front,
     Rear
 };
