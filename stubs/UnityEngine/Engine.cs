@@ -73,8 +73,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears every stand-in state.</summary>
         public static void Reset()
         {
-            foreach (var o in objects) o.destroyed = true;
-            objects.Clear();
+            foreach (var o in objects.ToList()) MarkDestroyed(o);
             pendingDestroys.Clear();
             coroutines.Clear();
             pendingLevel = null;
