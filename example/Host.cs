@@ -80,7 +80,15 @@ public static class Host
         {
             object[] args = arguments == 0 ? null
                 : new[] { Convert.ChangeType(argument, info.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-            info.Invoke(behaviour, args);
+            try
+            {
+                info.Invoke(behaviour, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does, a script's error goes to the log and the game goes on.
+                Debug.Log(e.InnerException);
+            }
         }
     }
 
