@@ -288,6 +288,8 @@ public class JobTests
         Vector3 behind = car.position - camera.position;
         Assert.Equal(8, new Vector3(behind.x, 0, behind.z).magnitude, 0);
         Assert.True(Vector3.Dot(camera.forward, behind.normalized) > 0.9f);
+        AiCar.Instance.transform.position += Vector3.right * 20;
+        Game.Type("");
         var arrow = Game.Find("Arrow").transform;
         Assert.True(Vector3.Dot(arrow.forward, (AiCar.Instance.transform.position - arrow.position).normalized) > 0.99f);
     }
