@@ -96,15 +96,15 @@ namespace UnityEngine
             for (fixedTime += delta; fixedTime >= Time.fixedDeltaTime - 1e-5f; fixedTime -= Time.fixedDeltaTime)
             {
                 Time.deltaTime = Time.fixedDeltaTime;
-                Send("FixedUpdate", b => b.started);
+                Send("FixedUpdate", b => b.started && b.enabled);
                 Physics.Step(Time.fixedDeltaTime);
             }
             Time.deltaTime = delta;
             RunStarts();
-            Send("Update", b => b.started);
+            Send("Update", b => b.started && b.enabled);
             foreach (var behaviour in Behaviours(b => b.enabled)) behaviour.EngineUpdate();
             RunCoroutines();
-            Send("LateUpdate", b => b.started);
+            Send("LateUpdate", b => b.started && b.enabled);
             foreach (var obj in pendingDestroys.ToList()) DestroyNow(obj);
             pendingDestroys.Clear();
             if (pendingLevel != null) LoadPendingLevel();
@@ -157,10 +157,11 @@ namespace UnityEngine
             Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Behaviour>())
                 .Where(b => !b.destroyed && which(b)).ToList();
 
+        /// <summary>Sends to the behaviours that which picks, checking each again just before its call, since an earlier call may have changed it.</summary>
         static void Send(string message, Func<Behaviour, bool> which, params object[] args)
         {
             foreach (var behaviour in Behaviours(which))
-                if (!behaviour.destroyed && behaviour.gameObject.activeInHierarchy && (message == "OnLevelWasLoaded" || behaviour.enabled))
+                if (!behaviour.destroyed && behaviour.gameObject.activeInHierarchy && which(behaviour))
                     Call(behaviour, message, args);
         }
 

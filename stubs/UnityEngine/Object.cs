@@ -103,7 +103,6 @@ namespace UnityEngine
     {
         public string tag = "Untagged";
         public int layer;
-        internal bool activeSelf_ = true;
         internal bool keep;
         internal readonly List<Component> components = new List<Component>();
 
@@ -115,13 +114,13 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public bool activeSelf { get => activeSelf_; internal set => activeSelf_ = value; }
-        public bool activeInHierarchy => !destroyed && activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeSelf { get; internal set; } = true;
+        public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
-            if (value == activeSelf_) return;
-            activeSelf_ = value;
+            if (value == activeSelf) return;
+            activeSelf = value;
             if (value) Engine.Activate(this);
             else Engine.Deactivate(this);
         }

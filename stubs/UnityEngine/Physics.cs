@@ -93,22 +93,12 @@ namespace UnityEngine
         public WheelFrictionCurve forwardFriction;
         public WheelFrictionCurve sidewaysFriction;
 
-        internal Rigidbody Body
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                    if (t.GetComponent<Rigidbody>() is Rigidbody body) return body;
-                return null;
-            }
-        }
-
         /// <summary>From its body's forward speed and its radius.</summary>
         public float rpm
         {
             get
             {
-                Rigidbody body = Body;
+                Rigidbody body = Physics.BodyOf(this);
                 return body == null ? 0 : Vector3.Dot(body.velocity, body.transform.forward) / (2 * (float)Math.PI * radius) * 60;
             }
         }
@@ -199,7 +189,8 @@ namespace UnityEngine
             contacts.UnionWith(now);
         }
 
-        static Rigidbody BodyOf(Collider c)
+        /// <summary>The body on the component's object or its nearest parent that has one.</summary>
+        internal static Rigidbody BodyOf(Component c)
         {
             for (Transform t = c.transform; t != null; t = t.parent)
                 if (t.GetComponent<Rigidbody>() is Rigidbody body) return body;
