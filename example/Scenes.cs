@@ -101,12 +101,16 @@ public static class Scenes
             player.hitDamage = 0.5f;
             race.playerCars.Add(player.gameObject);
         }
-        var thief = Car<AiCar>("Thief Car", holder.transform, 14, 500);
-        thief.forwardSensorLength = 6;
-        thief.sideSensorsLength = 3;
-        thief.sideSensorDelta = 0.8f;
-        thief.reverseFor = 1;
-        race.thiefCars = new List<GameObject> { thief.gameObject };
+        race.thiefCars = new List<GameObject>();
+        for (int i = 0; i < 3; i++)
+        {
+            var thief = Car<AiCar>("Thief Car", holder.transform, 14, 500);
+            thief.forwardSensorLength = 6;
+            thief.sideSensorsLength = 3;
+            thief.sideSensorDelta = 0.8f;
+            thief.reverseFor = 1;
+            race.thiefCars.Add(thief.gameObject);
+        }
         var traffic = Car<TrafficCars>("Traffic Car", holder.transform, 8, 300);
         traffic.minDistance = 6;
         race.trafficCars = new List<GameObject> { traffic.gameObject };
@@ -133,7 +137,7 @@ public static class Scenes
         buttons.distanceFill = Fill("Distance", buttons.gameUi.transform, 0);
         buttons.thiefLifeFill = Fill("ThiefLife", buttons.gameUi.transform, 1);
         buttons.steerControl = Panel("SteerControl", buttons.gameUi.transform, false, "Click Left/Right/NoSteer");
-        buttons.pauseWindow = Panel("PauseWindow", play, false, "Click Resume/Sound/Control/Menu/Restart/Rate");
+        buttons.pauseWindow = Panel("PauseWindow", play, false, "Click Resume/Sound/Control/Menu/Play Again/Restart/Rate");
         buttons.soundButton = Toggle("Sound", buttons.pauseWindow.transform, "Sound On", "Sound Off");
         buttons.musicButton = Toggle("Music", buttons.pauseWindow.transform, "Music On", "Music Off");
         buttons.controlButton = Toggle("Control", buttons.pauseWindow.transform, "Tilt", "Touch");
@@ -152,7 +156,7 @@ public static class Scenes
 
     static GameObject Window(string name, Transform parent, bool won)
     {
-        var window = Panel(name, parent, false, won ? "Click Next/Play Again/Garage" : "Click Play Again/Garage");
+        var window = Panel(name, parent, false, won ? "Click Next/Restart/Garage" : "Click Restart/Menu");
         var setter = window.AddComponent<SetWindowImage>();
         setter.image = Make("Picture", window.transform).AddComponent<Image>();
         setter.sprites = new[] { new Sprite(name + " Picture 1"), new Sprite(name + " Picture 2") };

@@ -124,8 +124,8 @@ public class RaceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Before the race has started this runs the start sequence; after that it only resumes from a
-    /// pause by restoring the time scale.
+    /// Before the race has started this runs the start sequence. Either way it restores the time
+    /// scale, so a tutorial opened from a pause, even one during the countdown, resumes the race.
     /// </summary>
     public void StartTheGame()
     {
@@ -134,10 +134,7 @@ public class RaceManager : MonoBehaviour
         {
             StartCoroutine("Prepare");
         }
-        else
-        {
-            Time.timeScale = 1f;
-        }
+        Time.timeScale = 1f;
     }
 
     /// <summary>

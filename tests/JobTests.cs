@@ -71,6 +71,8 @@ public class JobTests
     public void GarageAfterAWonRaceOpensTheNextLevel()
     {
         Game.Race(1, 2);
+        RaceManager.Instance.EndRace(true);
+        Assert.Contains("WonWindow: Click Next/Restart/Garage", Game.Type("wait 4.1"));
         var screen = Game.Type("Click Garage", "");
         Assert.StartsWith("[Garage]", screen);
         Assert.Contains("CarView", screen);
@@ -221,7 +223,10 @@ public class JobTests
         Assert.Contains("Level 1, Restarted 2 Times", GoogleAnalytics.Instance.Screens);
         Game.Type("Click Rate");
         Assert.Contains("Open URL: https://store.example/app?id=com.example.carchase", Game.Log.ToString());
-        Assert.Contains("SelectControl", Game.Type("Click Restart", ""));
+        Assert.Contains("Loading...", Game.Type("Click Pause", "Click Play Again"));
+        Assert.Contains("SelectControl", screen = Game.Type("Hide"));
+        Assert.DoesNotContain("Loading", screen);
+        Assert.Contains("SelectControl", Game.Type("Click Restart", "Hide"));
         Assert.StartsWith("[Garage]", Game.Type("Click Menu"));
     }
 
@@ -229,16 +234,19 @@ public class JobTests
     public void AfterTheRace()
     {
         Game.Race();
-        var screen = Game.Type("Click Play Again");
+        RaceManager.Instance.EndRace(false);
+        Assert.Contains("GameOverWindow: Click Restart/Menu", Game.Type(""));
+        var screen = Game.Type("Click Restart", "");
         Assert.StartsWith("[City]", screen);
-        Assert.Contains("Loading...", screen);
-        Assert.DoesNotContain("Loading", Game.Type("Hide"));
+        Assert.Contains("SelectControl", screen);
+        Game.Race();
+        RaceManager.Instance.EndRace(true);
+        Game.Type("wait 4.1");
         Assert.StartsWith("[City]", Game.Type("Click Next"));
         Assert.Equal(2, GameManager.Instance.currentLevelIndex);
         GameManager.Instance.currentLevelIndex = 20;
         Game.Type("Click Next");
         Assert.Equal(20, GameManager.Instance.currentLevelIndex);
-        Assert.StartsWith("[Garage]", Game.Type("Click Garage"));
     }
 
     [Fact]
