@@ -248,11 +248,11 @@ public class Acar : MonoBehaviour
             if (torqueInput != 0)
             {
                 wheels[i].collider.brakeTorque = 0;
-                if (torqueInput == -1)
+                if (torqueInput == -1 && speed.z > 0)
                 {
-                    // Full reverse (-1) brakes and drives backward at the same time. Engine
-                    // braking is coefEngineBraking × rpm / 60, so a coefficient of 10 at 600 rpm
-                    // gives 100.
+                    // Full reverse (-1) brakes while the car still rolls forward, and drives
+                    // backward once it has stopped. Engine braking is coefEngineBraking × rpm / 60,
+                    // so a coefficient of 10 at 600 rpm gives 100.
                     wheels[i].collider.brakeTorque = brakeTorque + coefEngineBraking * rpm * 0.016666f;
                 }
 
@@ -282,14 +282,14 @@ public class Acar : MonoBehaviour
 
     /// <summary>
     /// Falls linearly from maximumTurn at rest to minimumTurn at half top speed, then stays at
-    /// maximumTurn/2. With topSpeed 40, min 10 and max 30: speed 10 gives 20, speed 20 gives 10,
-    /// and just above 20 gives 15.
+    /// minimumTurn. With topSpeed 40, min 10 and max 30: speed 10 gives 20, and speed 20 or more
+    /// gives 10.
     /// </summary>
     private float EvaluateSpeedToTurn(float speed)
     {
         if (speed > topSpeed * 0.5f)
         {
-            return maximumTurn * 0.5f;
+            return minimumTurn;
         }
         
         float x = 1 - (speed / (topSpeed * 0.5f));

@@ -40,7 +40,7 @@ public class AiCar : Acar
         // the next physics step.
         base.FixedUpdate();
 
-        if (slowDown)
+        if (carRigidbody.isKinematic || slowDown)
             return;
 
         torqueInput = _reversing ? -1 : 1;
@@ -52,15 +52,18 @@ public class AiCar : Acar
     }
 
     /// <summary>
-    /// The timer grows only while slower than 2 and not reversing. Nothing clears it when speed
-    /// recovers, so short slow spells add up. Past 1 second the car reverses for reverseFor
-    /// seconds.
+    /// The timer grows only while slower than 2 and not reversing, and clears otherwise, so only
+    /// an unbroken slow spell counts. Past 1 second the car reverses for reverseFor seconds.
     /// </summary>
     private void GoBackIfStucked()
     {
         if (velocityMagnitude < 2 && !_reversing)
         {
             _stuckTimer += Time.deltaTime;
+        }
+        else
+        {
+            _stuckTimer = 0;
         }
 
         if (_stuckTimer > 1)

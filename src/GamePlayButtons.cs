@@ -173,9 +173,13 @@ public class GamePlayButtons : MonoBehaviour
     
             case "Garage":
 
-                // The index is advanced before the garage loads. GarageButtons.Start sees the
-                // garage flag and opens this next level directly.
-                GameManager.Instance.currentLevelIndex += 1;
+                // The index is advanced before the garage loads, but not past level 20, the last
+                // key in LevelsForAnalytics. GarageButtons.Start sees the garage flag and opens
+                // this level directly.
+                if(GameManager.Instance.currentLevelIndex < 20)
+                {
+                    GameManager.Instance.currentLevelIndex += 1;
+                }
 
                 GameTools.paused = false;
                 GameTools.garage = true;

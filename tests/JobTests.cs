@@ -77,6 +77,10 @@ public class JobTests
         Assert.StartsWith("[Garage]", screen);
         Assert.Contains("CarView", screen);
         Assert.Equal(2, GameManager.Instance.currentLevelIndex);
+        Game.Race(20, 20);
+        RaceManager.Instance.EndRace(true);
+        Game.Type("wait 4.1", "Click Garage", "");
+        Assert.Equal(20, GameManager.Instance.currentLevelIndex);
     }
 
     [Fact]

@@ -17,6 +17,9 @@ public class RuleTests
         Game.Step();
         Assert.Equal(-600, wheel.motorTorque);
         Assert.Equal(300 + 10 * rpm / 60, wheel.brakeTorque, 0);
+        car.rigidbody.velocity = car.transform.forward * -5;
+        Game.Step();
+        Assert.Equal(0, wheel.brakeTorque);
         car.torqueInput = 0;
         car.rigidbody.velocity = car.transform.forward * 10;
         Game.Step();
@@ -38,7 +41,7 @@ public class RuleTests
         Game.Race();
         var car = PlayerCar.Instance;
         Game.Step();
-        foreach (var (speed, angle) in new[] { (0f, 30f), (7.5f, 20f), (16f, 15f) })
+        foreach (var (speed, angle) in new[] { (0f, 30f), (7.5f, 20f), (16f, 10f) })
         {
             car.steerInput = 1;
             car.rigidbody.velocity = car.transform.forward * speed;
@@ -84,15 +87,14 @@ public class RuleTests
         Game.Race();
         PlayerCar.Instance.maxDistance = 1000;
         var thief = AiCar.Instance;
-        thief.rigidbody.isKinematic = true;
         foreach (var (x, z, yaw, steer) in new[] { (-4f, 100f, 0f, 0.04f), (2f, 100f, 90f, -1.5f), (6f, -205f, 0f, -1.2f), (-6f, -205f, 0f, 1.2f), (0f, 100f, 0f, 0f) })
         {
             thief.transform.position = new Vector3(x, 0, z);
             thief.transform.rotation = Quaternion.Euler(0, yaw, 0);
+            thief.rigidbody.velocity = Vector3.zero;
             Game.Step();
             Assert.Equal(steer, thief.steerInput, 2);
         }
-        thief.rigidbody.isKinematic = false;
         thief.rigidbody.velocity = Vector3.forward * 10;
         PlayerCar.Instance.transform.position = new Vector3(0, 0, 108);
         Game.Step(2);
@@ -106,6 +108,11 @@ public class RuleTests
         var thief = AiCar.Instance;
         thief.topSpeed = 0.1f;
         thief.rigidbody.velocity = Vector3.zero;
+        Game.Step();
+        thief.rigidbody.isKinematic = true;
+        Game.Step(60);
+        Assert.False(thief._reversing);
+        thief.rigidbody.isKinematic = false;
         thief._stuckTimer = 0;
         Game.Step(45);
         Assert.False(thief._reversing);
