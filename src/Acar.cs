@@ -81,7 +81,7 @@ public class Acar : MonoBehaviour
         // Engine braking uses only the first wheel's rpm.
         rpm = wheels[0].collider.rpm;
 
-        AplyTorque(relativeVelocity);
+        ApplyTorque(relativeVelocity);
 
         // Passes the grounded-steer flag from the previous step, because WheelAlign recomputes it
         // inside its loop.
@@ -228,7 +228,7 @@ public class Acar : MonoBehaviour
         }
     }
 
-    protected void AplyTorque(Vector3 speed)
+    protected void ApplyTorque(Vector3 speed)
     {
         // Below 1 mph the sideways stiffness of 10 holds a stopped car in place. The brake curve's
         // stiffness changes only above 1 mph.
@@ -327,7 +327,7 @@ public class Acar : MonoBehaviour
     }
 
     /// <summary>
-    /// The sideways and brake curves start identical. AplyTorque overwrites their stiffness every
+    /// The sideways and brake curves start identical. ApplyTorque overwrites their stiffness every
     /// step.
     /// </summary>
     private void SetupWheelFrictionCurves()

@@ -48,14 +48,14 @@ public class AiCar : Acar
         // Every raycast overwrites the hit, so the argument serves only as storage.
         DrawSensors(new RaycastHit());
 
-        GoBackIfStucked();
+        GoBackIfStuck();
     }
 
     /// <summary>
     /// The timer grows only while slower than 2 and not reversing, and clears otherwise, so only
     /// an unbroken slow spell counts. Past 1 second the car reverses for reverseFor seconds.
     /// </summary>
-    private void GoBackIfStucked()
+    private void GoBackIfStuck()
     {
         if (velocityMagnitude < 2 && !_reversing)
         {

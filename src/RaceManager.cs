@@ -94,7 +94,7 @@ public class RaceManager : MonoBehaviour
     }
     void InstantiateCars()
     {
-        InstantiateThiefsCar();
+        InstantiateThiefCar();
         Instantiate(playerCars[GameData.PlayerCarIndex], playerPositions[GameManager.Instance.currentLevelIndex - 1].position, playerPositions[GameManager.Instance.currentLevelIndex - 1].rotation);
         InstantiateTrafficCars();
         MainAudio.Instance.Play();
@@ -270,7 +270,7 @@ public class RaceManager : MonoBehaviour
         }
         GamePlayButtons.Instance.gameUi.SetActive(false);
     }
-    void InstantiateThiefsCar()
+    void InstantiateThiefCar()
     {
         // Once more than six indexes are recorded, the history is cleared and earlier thief cars
         // may appear again.
