@@ -228,7 +228,7 @@ public class Acar : MonoBehaviour
         }
     }
 
-    protected void ApplyTorque(Vector3 speed)
+    protected void ApplyTorque(Vector3 relativeVelocity)
     {
         // Below 1 mph the sideways stiffness of 10 holds a stopped car in place. The brake curve's
         // stiffness changes only above 1 mph.
@@ -248,7 +248,7 @@ public class Acar : MonoBehaviour
             if (torqueInput != 0)
             {
                 wheels[i].collider.brakeTorque = 0;
-                if (torqueInput == -1 && speed.z > 0)
+                if (torqueInput == -1 && relativeVelocity.z > 0)
                 {
                     // Full reverse (-1) brakes while the car still rolls forward, and drives
                     // backward once it has stopped. Engine braking is coefEngineBraking × rpm / 60,
@@ -276,7 +276,7 @@ public class Acar : MonoBehaviour
             wheels[i].collider.sidewaysFriction = _sidewayFrictionCurve;
             // Uses the grip curve when input and forward motion agree in sign, and the brake curve
             // otherwise.
-            wheels[i].collider.forwardFriction = Mathf.Sign(torqueInput) == Mathf.Sign(speed.z) ? _forwardFrictionCurve : _brakeFrictionCurve;
+            wheels[i].collider.forwardFriction = Mathf.Sign(torqueInput) == Mathf.Sign(relativeVelocity.z) ? _forwardFrictionCurve : _brakeFrictionCurve;
         }
     }
 

@@ -76,20 +76,20 @@ public class RaceManager : MonoBehaviour
             // every index must be below the path's last node.
             Transform startPos = trafficPaths[0].path[indexesForFirstPath[i]];
 
-            GameObject pos = (GameObject)Instantiate(trafficCars[Random.Range(0, trafficCars.Count)], startPos.position + startPos.forward * -4f, startPos.rotation);
-            TrafficCars orangeCar = pos.GetComponent<TrafficCars>();
-            orangeCar.currentPathObject = indexesForFirstPath[i] + 1;
-            orangeCar.spline = trafficPaths[0];
+            GameObject car = (GameObject)Instantiate(trafficCars[Random.Range(0, trafficCars.Count)], startPos.position + startPos.forward * -4f, startPos.rotation);
+            TrafficCars trafficCar = car.GetComponent<TrafficCars>();
+            trafficCar.currentPathObject = indexesForFirstPath[i] + 1;
+            trafficCar.spline = trafficPaths[0];
         }
         for (int i = 0; i < indexesForSecondsPath.Length; i++)
         {
 
             Transform startPos = trafficPaths[1].path[indexesForSecondsPath[i]];
 
-            GameObject pos = (GameObject)Instantiate(trafficCars[Random.Range(0, trafficCars.Count)], startPos.position + startPos.forward * -4f, startPos.rotation);
-            TrafficCars orangeCar = pos.GetComponent<TrafficCars>();
-            orangeCar.currentPathObject = indexesForSecondsPath[i] + 1;
-            orangeCar.spline = trafficPaths[1];
+            GameObject car = (GameObject)Instantiate(trafficCars[Random.Range(0, trafficCars.Count)], startPos.position + startPos.forward * -4f, startPos.rotation);
+            TrafficCars trafficCar = car.GetComponent<TrafficCars>();
+            trafficCar.currentPathObject = indexesForSecondsPath[i] + 1;
+            trafficCar.spline = trafficPaths[1];
         }
     }
     void InstantiateCars()

@@ -5,7 +5,7 @@ public class    LevelForAnalytics
 {
     public int Number;
 
-    int _count;
+    int _loseCount;
     int _restartCount;
 
     string _loseCountSaveName;
@@ -13,7 +13,7 @@ public class    LevelForAnalytics
 
     public LevelForAnalytics(int number)
     {
-        _count = 0;
+        _loseCount = 0;
         _restartCount = 0;
 
         Number = number;
@@ -25,19 +25,19 @@ public class    LevelForAnalytics
     public void Load()
     {
         // Missing keys read as 0.
-        _count = PlayerPrefs.GetInt(_loseCountSaveName, 0);
+        _loseCount = PlayerPrefs.GetInt(_loseCountSaveName, 0);
         _restartCount = PlayerPrefs.GetInt(_restartCountSaveName, 0);
     }
 
     public void SetGameOverCount()
     {
-        _count += 1;
+        _loseCount += 1;
 
-        PlayerPrefs.SetInt(_loseCountSaveName, _count);
+        PlayerPrefs.SetInt(_loseCountSaveName, _loseCount);
 
-        GameTools.Log("Level " + Number + ", Lost " + _count + " Times");
+        GameTools.Log("Level " + Number + ", Lost " + _loseCount + " Times");
 
-        GoogleAnalytics.Instance.LogScreen("Level " + Number + ", Lost " + _count + " Times");
+        GoogleAnalytics.Instance.LogScreen("Level " + Number + ", Lost " + _loseCount + " Times");
     }
 
     public void SetRestartCount()
