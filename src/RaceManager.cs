@@ -53,7 +53,7 @@ public class RaceManager : MonoBehaviour
         // the intro afterwards.
         if (GameData.FirstTime)
         {
-            PlayerPrefs.SetInt(GameData.FIrstTime, 1);
+            PlayerPrefs.SetInt(GameData.FIRST_TIME, 1);
             GamePlayButtons.Instance.selectControl.SetActive(true);
         }
         else

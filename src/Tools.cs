@@ -70,12 +70,12 @@ public class GameData
 
 
 
-    private static string tOUCH_TUTORIAL_SHOWN      = "27fj*&";
-    private static string tILT_TUTORIAL_SHOWN       = "41kq^#";
-    private static string uNLOCKED_LEVEL            = "9rui&64";
-    private static string sOUNDS                    = "|W@)(";
-    private static string cONTROL                   = "*(&^%$R";
-    private static string fIRST_TIME                = "23942u38sfnds";
+    private static string TOUCH_TUTORIAL_SHOWN_SAVE_NAME = "27fj*&";
+    private static string TILT_TUTORIAL_SHOWN_SAVE_NAME = "41kq^#";
+    private static string UNLOCKED_LEVEL_SAVE_NAME = "9rui&64";
+    private static string SOUNDS_SAVE_NAME = "|W@)(";
+    private static string CONTROL_SAVE_NAME = "*(&^%$R";
+    private static string FIRST_TIME_SAVE_NAME = "23942u38sfnds";
     private static string PLAYER_CAR_INDEX          = "23298&";
     private static string FIRST_LEVEL_INTRO_SHOWN_SAVE_NAME = "&*^%RJN";
 
@@ -83,12 +83,12 @@ public class GameData
     /// <summary>
     /// Public read-only access to the save keys, for code that writes PlayerPrefs directly.
     /// </summary>
-    public static string TILT_TUTORIAL_SHOWN => tILT_TUTORIAL_SHOWN;
-    public static string TOUCH_TUTORIAL_SHOWN => tOUCH_TUTORIAL_SHOWN;
-    public static string UNLOCKED_LEVEL => uNLOCKED_LEVEL;
-    public static string SOUNDS => sOUNDS;
-    public static string CONTROL => cONTROL;
-    public static string FIrstTime => fIRST_TIME;
+    public static string TILT_TUTORIAL_SHOWN => TILT_TUTORIAL_SHOWN_SAVE_NAME;
+    public static string TOUCH_TUTORIAL_SHOWN => TOUCH_TUTORIAL_SHOWN_SAVE_NAME;
+    public static string UNLOCKED_LEVEL => UNLOCKED_LEVEL_SAVE_NAME;
+    public static string SOUNDS => SOUNDS_SAVE_NAME;
+    public static string CONTROL => CONTROL_SAVE_NAME;
+    public static string FIRST_TIME => FIRST_TIME_SAVE_NAME;
 
     public static bool TouchTutorialShown
     {
@@ -219,7 +219,7 @@ public class GameData
         control = PlayerPrefs.GetInt(CONTROL);
 
         // True when the key is absent or 0, meaning a first launch.
-        firstTime = PlayerPrefs.GetInt(fIRST_TIME, 0) == 0;
+        firstTime = PlayerPrefs.GetInt(FIRST_TIME_SAVE_NAME, 0) == 0;
 
         playerCarIndex = PlayerPrefs.GetInt(PLAYER_CAR_INDEX);
 
