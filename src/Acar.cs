@@ -106,11 +106,11 @@ public class Acar : MonoBehaviour
         float z = 0;
         float z2 = 0;
 
-        if (Physics.Raycast( transform.position + Vector3.up * 0.25f, transform.right, out hit, 15, (int)wallsLayerMaks))
+        if (Physics.Raycast( transform.position + Vector3.up * 0.25f, transform.right, out hit, 15, wallsLayerMaks))
         {
             x = hit.distance;
         }
-        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, -transform.right, out hit, 15, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, -transform.right, out hit, 15, wallsLayerMaks))
         {
             x2 = hit.distance;
         }
@@ -137,11 +137,11 @@ public class Acar : MonoBehaviour
             delX = (x - x2) * 0.5f;
         }
 
-        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, transform.forward, out hit, 15, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, transform.forward, out hit, 15, wallsLayerMaks))
         {
             z = hit.distance;
         }
-        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, -transform.forward, out hit, 15, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + Vector3.up * 0.25f, -transform.forward, out hit, 15, wallsLayerMaks))
         {
             z2 = hit.distance;
         }

@@ -8,7 +8,6 @@ public class AccelerationTest : MonoBehaviour
     private void Update()
     {
         // Only the x axis of device tilt is shown.
-        Vector3 curAcceleration = Input.acceleration;
-        accelerationText.text = curAcceleration.x + string.Empty;
+        accelerationText.text = Input.acceleration.x + string.Empty;
     }
 }

@@ -122,7 +122,7 @@ public class AiCar : Acar
             }
         }
 
-        if (Physics.Raycast(transform.position + originDelta, transform.right, out hit, sideSensorsLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta, transform.right, out hit, sideSensorsLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -130,7 +130,7 @@ public class AiCar : Acar
             rightSensorLength = hit.distance;
         }
 
-        if (Physics.Raycast(transform.position + originDelta, -transform.right, out hit, sideSensorsLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta, -transform.right, out hit, sideSensorsLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -140,7 +140,7 @@ public class AiCar : Acar
 
         // The ray starts offset right by sideSensorDelta, but the debug line is drawn from the
         // centre.
-        if (Physics.Raycast(transform.position + originDelta + transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta + transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -148,7 +148,7 @@ public class AiCar : Acar
             _hitForwardRight = true;
         }
 
-        if (Physics.Raycast(transform.position + originDelta - transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta - transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -262,7 +262,7 @@ public class AiCar : Acar
             middleSensorLength = hit.distance;
         } 
 
-        if (Physics.Raycast(transform.position + originDelta, transform.right, out hit, sideSensorsLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta, transform.right, out hit, sideSensorsLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -270,7 +270,7 @@ public class AiCar : Acar
             rightSensorLength = hit.distance;
         }
 
-        if (Physics.Raycast(transform.position + originDelta, -transform.right, out hit, sideSensorsLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta, -transform.right, out hit, sideSensorsLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -278,7 +278,7 @@ public class AiCar : Acar
             leftSensorLength = hit.distance;
         }
 
-        if (Physics.Raycast(transform.position + originDelta + transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta + transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 
@@ -286,7 +286,7 @@ public class AiCar : Acar
             _hitForwardRight = true;
         }
 
-        if (Physics.Raycast(transform.position + originDelta - transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, (int)wallsLayerMaks))
+        if (Physics.Raycast(transform.position + originDelta - transform.right * sideSensorDelta, transform.forward, out hit, forwardSensorLength, wallsLayerMaks))
         {
             GameTools.DrawLine(transform.position + originDelta, hit.point, Color.red);
 

@@ -300,11 +300,9 @@ public class GamePlayButtons : MonoBehaviour
 
             case "Next":
 
-                int lv = GameManager.Instance.currentLevelIndex;
-
                 // Level 20 is the last key in LevelsForAnalytics, so incrementing past it would
                 // point at a level with no analytics entry.
-                if(lv > 19)
+                if(GameManager.Instance.currentLevelIndex > 19)
                 {
                     return;
                 }
