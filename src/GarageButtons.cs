@@ -31,7 +31,7 @@ public class GarageButtons : MonoBehaviour
 	void Start () 
     {
         // If game mode is garage and level is > 0
-        // then we come here after firish level -> skip to next level
+        // then we come here after finishing a level -> skip to next level
         if(GameTools.garage)
         {
             GameTools.garage = false;

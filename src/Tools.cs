@@ -236,7 +236,7 @@ public class GameData
                                       sounds == 1 ? "On" : "Off",
                                       // Music is
                                       sounds == 1 ? "On" : "Off",
-                                      // Cotrol is
+                                      // Control is
                                       control == 0 ? "Tilt" : "Touch",
                                       // Touch tutorial is
                                       touchTutorialShown ? "Shown" : "Not Shown",
