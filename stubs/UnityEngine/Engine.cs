@@ -241,7 +241,7 @@ namespace UnityEngine
             GameObject go = obj as GameObject ?? ((Component)obj).gameObject;
             if (go.destroyed) return;
             Deactivate(go);
-            go.transform.parent_?.children.Remove(go.transform);
+            go.transform._parent?.children.Remove(go.transform);
             MarkDestroyed(go);
         }
 

@@ -193,26 +193,26 @@ namespace UnityEngine
 
     public class Transform : Component, IEnumerable
     {
-        internal Transform parent_;
+        internal Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent => parent_;
-        internal Transform Root => parent_ == null ? this : parent_.Root;
-        internal Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
+        public Transform parent => _parent;
+        internal Transform Root => _parent == null ? this : _parent.Root;
+        internal Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public Vector3 position
         {
-            get => parent_ == null ? localPosition : parent_.TransformPoint(localPosition);
-            set => localPosition = parent_ == null ? value : parent_.InverseTransformPoint(value);
+            get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
+            set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
-            get => parent_ == null ? localRotation : parent_.rotation * localRotation;
-            set => localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value;
+            get => _parent == null ? localRotation : _parent.rotation * localRotation;
+            set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
@@ -223,12 +223,12 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 inParent = localPosition + localRotation * Vector3.Scale(localScale, point);
-            return parent_ == null ? inParent : parent_.TransformPoint(inParent);
+            return _parent == null ? inParent : _parent.TransformPoint(inParent);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            Vector3 p = Quaternion.Inverse(localRotation) * ((parent_ == null ? point : parent_.InverseTransformPoint(point)) - localPosition);
+            Vector3 p = Quaternion.Inverse(localRotation) * ((_parent == null ? point : _parent.InverseTransformPoint(point)) - localPosition);
             return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
         }
 
@@ -245,8 +245,8 @@ namespace UnityEngine
         {
             Vector3 p = position;
             Quaternion r = rotation;
-            parent_?.children.Remove(this);
-            parent_ = null;
+            _parent?.children.Remove(this);
+            _parent = null;
             if (newParent != null) Attach(newParent);
             position = p;
             rotation = r;
@@ -257,7 +257,7 @@ namespace UnityEngine
 
         internal void Attach(Transform newParent)
         {
-            parent_ = newParent;
+            _parent = newParent;
             newParent.children.Add(this);
         }
     }
